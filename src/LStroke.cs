@@ -79,6 +79,34 @@ namespace Calbelia.Pen.DocumentRenderer
 		protected Region m_Region;
 
 		private float			PEN_MIN_WIDTH;
+
+		/// <summary>
+		/// Constructor: a stroke through the points, drawn in black, selected in blue
+		/// </summary>
+		public LStroke(int layerID, int strokeID, float[] xCoord, float[] yCoord, byte[] forces)
+		{
+			m_LayerID = layerID;
+			m_StrokeID = strokeID;
+			m_xCoord = xCoord;
+			m_yCoord = yCoord;
+			m_Forces = forces;
+
+			PointF[] points = new PointF[xCoord.Length];
+			for (int i = 0; i < points.Length; i++)
+			{
+				points[i] = new PointF(xCoord[i], yCoord[i]);
+			}
+			m_gp = new GraphicsPath();
+			m_gp.AddLines(points);
+
+			PEN_MIN_WIDTH = 0.4f;
+			m_NormalBrush = new SolidBrush(Color.Black);
+			m_SelectionBrush = new SolidBrush(Color.Blue);
+			NormalPenWidth = PEN_MIN_WIDTH;
+			SelectionPenWidth = PEN_MIN_WIDTH;
+			WidenPenWidth = 2;
+		}
+
 		public int StrokeID
 		{
 			get{return m_StrokeID;}
