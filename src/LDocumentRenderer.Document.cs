@@ -31,6 +31,7 @@ namespace Calbelia.Pen.DocumentRenderer
 		{
 			m_Layers = new LLayers();
 			m_StrokeCount = 0;
+			m_FirstStrokeIdOfEachLayer = new Int32[0];
 			m_ScaleFactor = 1;
 			m_SelectedRegion = new Region(new RectangleF(0, 0, 0, 0));
 			m_LastSelectedRegion = new Region();

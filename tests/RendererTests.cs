@@ -1,0 +1,248 @@
+using System;
+using System.Collections;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
+using Microsoft.Win32;
+using Xunit;
+
+using Calbelia.Pen.Document;
+using Calbelia.Pen.Utils;
+
+namespace Calbelia.Pen.DocumentRenderer.Tests
+{
+	public class RendererTests : IDisposable
+	{
+		private PenFiles m_Files = new PenFiles();
+
+		public void Dispose()
+		{
+			m_Files.Dispose();
+		}
+
+		[Fact]
+		public void LoadsAndShowsAPenFile()
+		{
+			LDocumentRenderer renderer = PenFiles.Show(m_Files.Write("a.pen", "", "", PenFiles.TwoLayers));
+
+			Assert.False(renderer.IsEmpty);
+			Assert.Equal(2, renderer.Layers.Count);
+			Assert.Equal(2, renderer.Layers[1].Strokes.Count);
+			Assert.Equal(4, renderer.StrokeCount);
+			Assert.Equal(new float[] { 260, 300, 340, 300, 260 }, renderer.Layers[1].Strokes[0].XCoords);
+			Assert.Equal(2, renderer.Layers[1].Strokes[0].StartS);
+			Assert.Equal(400, renderer.OriginalWidth);
+			Assert.Equal(300, renderer.OriginalHeight);
+			Assert.Equal(1, renderer.ScaleFactor);
+		}
+
+		[Fact]
+		public void StrokesOutOfThePageGrowIt()
+		{
+			LDocumentRenderer renderer = PenFiles.Show(m_Files.Write("a.pen", "", "", new string[] { "-12 100;50 50", "100 450;60 320" }));
+
+			// The page reaches from the leftmost stroke to the furthest edge, and the ink moves right.
+			Assert.True(renderer.OriginalWidth >= 450 + 12);
+			Assert.True(renderer.OriginalHeight >= 320);
+			Assert.True(renderer.Layers[0].Strokes[0].GraphicsPath.GetBounds().X >= 0);
+		}
+
+		[Fact]
+		public void MissingFileThrowsAndMergesNothing()
+		{
+			string existing = m_Files.Write("a.pen", "", "", PenFiles.TwoLayers);
+			bool deleteOriginalDocs = true;
+
+			Assert.Throws<FileNotFoundException>(() => new LDocument(Path.Combine(m_Files.Folder, "missing.pen")));
+			Assert.Throws<FileNotFoundException>(() => new LDocumentRenderer().Merge(
+				new string[] { existing, Path.Combine(m_Files.Folder, "missing.pen") }, ref deleteOriginalDocs, false));
+			Assert.True(File.Exists(existing));
+		}
+
+		[Fact]
+		public void SelectsAllNoneUndoAndInverse()
+		{
+			LDocumentRenderer renderer = PenFiles.Show(m_Files.Write("a.pen", "", "", PenFiles.TwoLayers));
+			SizeF selectionSize = SizeF.Empty;
+			renderer.OnSelectionChangeEventArgs += delegate(object source, SelectionChangeEventArgs e) { selectionSize = e.SelectionSize; };
+
+			renderer.ShowSelection(LDocumentRenderer.SelectionType.All);
+			Assert.Equal("1111", PenFiles.Selection(renderer));
+			Assert.Equal(renderer.SelectionBoundSize, selectionSize);
+			Assert.True(selectionSize.Width > 300);
+
+			renderer.ShowSelection(LDocumentRenderer.SelectionType.None);
+			Assert.Equal("0000", PenFiles.Selection(renderer));
+			Assert.Equal(SizeF.Empty, selectionSize);
+
+			renderer.ShowSelection(LDocumentRenderer.SelectionType.Undo);
+			Assert.Equal("1111", PenFiles.Selection(renderer));
+
+			// The trackbar selects the strokes whose ID is in [min, max).
+			renderer.MinStrokeID = 1;
+			renderer.MaxStrokeID = 3;
+			renderer.ShowSelection(LDocumentRenderer.SelectionType.Trackbar);
+			Assert.Equal("0110", PenFiles.Selection(renderer));
+
+			renderer.ShowSelection(LDocumentRenderer.SelectionType.Inverse);
+			Assert.Equal("1001", PenFiles.Selection(renderer));
+			renderer.ShowSelection(LDocumentRenderer.SelectionType.Undo);
+			Assert.Equal("0110", PenFiles.Selection(renderer));
+
+			renderer.ShowSelection(LDocumentRenderer.SelectionType.LastSynchro);
+			Assert.Equal("0011", PenFiles.Selection(renderer));
+
+			// While changes are not allowed, a selection is ignored once.
+			renderer.AllowSelectionChanged = false;
+			renderer.ShowSelection(LDocumentRenderer.SelectionType.All);
+			Assert.Equal("0011", PenFiles.Selection(renderer));
+			renderer.ShowSelection(LDocumentRenderer.SelectionType.All);
+			Assert.Equal("1111", PenFiles.Selection(renderer));
+		}
+
+		[Fact]
+		public void RectangleSelectsTheStrokesItContains()
+		{
+			LDocumentRenderer renderer = PenFiles.Show(m_Files.Write("a.pen", "", "", PenFiles.TwoLayers));
+
+			// The first stroke lies in it; the second crosses its edge.
+			renderer.NewSelection = true;
+			renderer.SelectionRectangle = new RectangleF(30, 30, 180, 40);
+			renderer.ShowSelection(LDocumentRenderer.SelectionType.Rectangle);
+			Assert.Equal("1000", PenFiles.Selection(renderer));
+
+			renderer.NewSelection = true;
+			renderer.SelectionRectangle = new RectangleF(250, 110, 100, 140);
+			renderer.ShowSelection(LDocumentRenderer.SelectionType.Rectangle);
+			Assert.Equal("0010", PenFiles.Selection(renderer));
+		}
+
+		[Fact]
+		public void ExportSizesFollowTheScaleAndTheCrop()
+		{
+			LDocumentRenderer renderer = PenFiles.Show(m_Files.Write("a.pen", "", "", PenFiles.TwoLayers));
+
+			// Cropped to the selected strokes, drawn 1.6 wide while no width is stored.
+			renderer.MinStrokeID = 2;
+			renderer.MaxStrokeID = 3;
+			renderer.ShowSelection(LDocumentRenderer.SelectionType.Trackbar);
+			renderer.SetStrokesWidth(1.6f, 1.6f);
+			RectangleF crop = renderer.GetStrokesBounds(LDocumentRenderer.SelectionStyle.SelectedStrokes, true);
+			renderer.SetStrokesWidth(0.4f, 0.4f);
+			Metafile cropped = renderer.GetImageAsMetafile(2f, LDocumentRenderer.SelectionStyle.SelectedStrokes,
+				LDocumentRenderer.ImageBounds.Crop, LDocumentRenderer.RotationAngleEnum.Angle_0);
+			Assert.Equal(new Size((int)(crop.Width * 2), (int)(crop.Height * 2)), new Size(cropped.Width, cropped.Height));
+			Assert.InRange(cropped.Width, 160, 170);
+
+			Metafile page = renderer.GetImageAsMetafile(2f, LDocumentRenderer.SelectionStyle.AllStrokes,
+				LDocumentRenderer.ImageBounds.Bounds, LDocumentRenderer.RotationAngleEnum.Angle_0);
+			Assert.Equal(new Size(800, 600), new Size(page.Width, page.Height));
+
+			// Fitted into 200 x 200: the width governs.
+			Metafile fitted = renderer.GetImageAsMetafile(200, 200, LDocumentRenderer.SelectionStyle.AllStrokes,
+				LDocumentRenderer.ImageBounds.Bounds, LDocumentRenderer.RotationAngleEnum.Angle_0);
+			Assert.Equal(new Size(200, 150), new Size(fitted.Width, fitted.Height));
+		}
+
+		[Fact]
+		public void BuildsADocumentOfTheSelectedStrokes()
+		{
+			LDocumentRenderer renderer = PenFiles.Show(m_Files.Write("a.pen", "", "", PenFiles.TwoLayers));
+			renderer.MinStrokeID = 1;
+			renderer.MaxStrokeID = 3;
+			renderer.ShowSelection(LDocumentRenderer.SelectionType.Trackbar);
+
+			string saved = Path.Combine(m_Files.Folder, "selected.pen");
+			renderer.BuildDocument(LDocumentRenderer.SelectionStyle.SelectedStrokes).Save(saved);
+			LDocumentRenderer loaded = PenFiles.Show(saved);
+
+			Assert.Equal(2, loaded.Layers.Count);
+			Assert.Equal(new float[] { 40, 200 }, loaded.Layers[0].Strokes[0].XCoords);
+			Assert.Equal(new byte[] { 50, 50 }, loaded.Layers[0].Strokes[0].Forces);
+			Assert.Equal(new float[] { 150, 120, 150, 180, 150 }, loaded.Layers[1].Strokes[0].YCoords);
+			Assert.Equal(2, loaded.Layers[1].Strokes[0].StartS);
+			Assert.Equal(500, loaded.Layers[1].Strokes[0].StartMS);
+			Assert.Equal(100, loaded.Layers[1].Strokes[0].Duration);
+			Assert.Equal(400, loaded.OriginalWidth);
+
+			// A layer left with no stroke is not written.
+			renderer.ShowSelection(LDocumentRenderer.SelectionType.LastSynchro);
+			Assert.Equal(1, renderer.BuildDocument(LDocumentRenderer.SelectionStyle.NotSelectedStrokes).Layers.Count);
+		}
+
+		[Fact]
+		public void MergesFilesAndDeletesTheOriginals()
+		{
+			string first = m_Files.Write("first.pen", "", "", PenFiles.TwoLayers);
+			string second = m_Files.Write("second.pen", "", "", new string[] { "10 390;290 290" });
+			string currentDirectory = Environment.CurrentDirectory;
+			Environment.CurrentDirectory = m_Files.Folder;
+			LDocumentRenderer merged = new LDocumentRenderer();
+			bool deleteOriginalDocs = true;
+			string error;
+			try
+			{
+				error = merged.Merge(new string[] { first, second }, ref deleteOriginalDocs, false);
+			}
+			finally
+			{
+				Environment.CurrentDirectory = currentDirectory;
+			}
+
+			Assert.Null(error);
+			Assert.True(deleteOriginalDocs);
+			Assert.False(File.Exists(first) || File.Exists(second));
+			Assert.Equal(3, merged.Layers.Count);
+			LDocumentRenderer loaded = PenFiles.Show(Path.Combine(m_Files.Folder, "MergedDocument.pen"));
+			Assert.Equal(5, loaded.StrokeCount);
+			Assert.Equal(new float[] { 10, 390 }, loaded.Layers[2].Strokes[0].XCoords);
+
+			// Documents with no file of their own are merged, but can't be deleted.
+			string saved = Path.Combine(m_Files.Folder, "MergedDocument.pen");
+			Environment.CurrentDirectory = m_Files.Folder;
+			try
+			{
+				error = merged.Merge(new LDocument[] { new LDocument(saved) , merged.BuildDocument(LDocumentRenderer.SelectionStyle.AllStrokes) }, ref deleteOriginalDocs, false);
+			}
+			finally
+			{
+				Environment.CurrentDirectory = currentDirectory;
+			}
+			Assert.Null(error);
+			Assert.False(deleteOriginalDocs);
+			Assert.Equal(10, merged.StrokeCount);
+		}
+
+		[Fact]
+		public void SortsAttachedPagesByPageNumber()
+		{
+			string third = m_Files.Write("third.pen", "page=\"3\"", "", PenFiles.TwoLayers);
+			string first = m_Files.Write("first.pen", "page=\"1\"", "", PenFiles.TwoLayers);
+			string parent = m_Files.Write("second.pen", "page=\"2\"", "<Attachment file=\"" + third + "\" /><Attachment file=\"notes.txt\" /><Attachment file=\"" + first + "\" />", PenFiles.TwoLayers);
+			LDocumentRenderer renderer = PenFiles.Show(parent);
+
+			SortedList pages = SortHelper.SortByPageNumber(renderer);
+
+			Assert.Equal(3, pages.Count);
+			Assert.Equal(first, ((LDocumentRenderer)pages[0]).Document.FileName);
+			Assert.Same(renderer, pages[1]);
+			Assert.Equal(third, ((LDocumentRenderer)pages[2]).Document.FileName);
+		}
+
+		[Fact]
+		public void CloneShowsTheSameInk()
+		{
+			LDocumentRenderer renderer = PenFiles.Show(m_Files.Write("a.pen", "", "", PenFiles.TwoLayers));
+			renderer.ShowSelection(LDocumentRenderer.SelectionType.LastSynchro);
+
+			LDocumentRenderer clone = renderer.Clone();
+
+			Assert.Same(renderer.Document, clone.Document);
+			Assert.Equal("0011", PenFiles.Selection(clone));
+			Assert.Equal(renderer.OriginalWidth, clone.OriginalWidth);
+			Assert.Equal(renderer.StrokesBound, clone.StrokesBound);
+			Assert.Equal(renderer.BuildDocument(LDocumentRenderer.SelectionStyle.AllStrokes).Layers.Count,
+				clone.BuildDocument(LDocumentRenderer.SelectionStyle.AllStrokes).Layers.Count);
+		}
+	}
+}
