@@ -231,7 +231,7 @@ namespace Calbelia.Pen.DocumentRenderer
 				// it converts from float to int without loss.
 				regValue.dw = (int)Resolution;
 				regValue.sz = "";
-				LRegManager.GetSetValue(LRegManager.RegEnum.RES_DLG, LRegManager.RegOpEnum.SET_VALUE, ref regValue);
+				LRegManager.GetSetValue(LRegManager.RegEnum.LAST_BITMAP_RESOLUTION, LRegManager.RegOpEnum.SET_VALUE, ref regValue);
 			}
 			DialogResult = 	DialogResult.OK;
 			Close();

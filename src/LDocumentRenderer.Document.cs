@@ -61,6 +61,16 @@ namespace Calbelia.Pen.DocumentRenderer
 					stroke.Duration = docStroke.Duration;
 					stroke.StartS = docStroke.StartS;
 					stroke.StartMS = docStroke.StartMS;
+
+					if (! m_StrokeLineStyle && stroke.GraphicsPath.PointCount > 1)
+					{
+						// A curve through the points replaces the straight segments, and the
+						// hit-test region is rebuilt on it. A single dot has no curve.
+						PointF[] points = stroke.GraphicsPath.PathPoints;
+						stroke.GraphicsPath.Reset();
+						stroke.GraphicsPath.AddCurve(points, m_Tension);
+						stroke.WidenPenWidth = stroke.WidenPenWidth;
+					}
 				}
 			}
 

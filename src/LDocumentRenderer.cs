@@ -3108,6 +3108,7 @@ namespace Calbelia.Pen.DocumentRenderer
 			this.Paint += new System.Windows.Forms.PaintEventHandler(this.LDocumentRenderer_Paint);
 			this.KeyUp += new System.Windows.Forms.KeyEventHandler(this.LDocumentRenderer_KeyUp);
 			this.KeyDown += new System.Windows.Forms.KeyEventHandler(this.LDocumentRenderer_KeyDown);
+			this.MouseUp += new System.Windows.Forms.MouseEventHandler(this.LDocumentRenderer_MouseUp);
 
 		}
 
@@ -3136,6 +3137,16 @@ namespace Calbelia.Pen.DocumentRenderer
 		private void LDocumentRenderer_KeyDown(object sender, System.Windows.Forms.KeyEventArgs e)
 		{
 			m_KeyPressed = e.KeyCode;
+		}
+
+		private void LDocumentRenderer_MouseUp(object sender, System.Windows.Forms.MouseEventArgs e)
+		{
+			// A left click selects the stroke under it, when the host allows it
+			if (m_enableLButtonUpMsg && e.Button == MouseButtons.Left)
+			{
+				m_SelectionPoint = new Point(e.X, e.Y);
+				ShowSelection(SelectionType.Point);
+			}
 		}
 	}
 }

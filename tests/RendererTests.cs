@@ -3,7 +3,8 @@ using System.Collections;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
-using Microsoft.Win32;
+using System.Reflection;
+using System.Windows.Forms;
 using Xunit;
 
 using Calbelia.Pen.Document;
@@ -98,6 +99,46 @@ namespace Calbelia.Pen.DocumentRenderer.Tests
 			Assert.Equal("0011", PenFiles.Selection(renderer));
 			renderer.ShowSelection(LDocumentRenderer.SelectionType.All);
 			Assert.Equal("1111", PenFiles.Selection(renderer));
+		}
+
+		[Fact]
+		public void LeftClickSelectsAtItsPointWhenEnabled()
+		{
+			LDocumentRenderer renderer = PenFiles.Show(m_Files.Write("a.pen", "", "", PenFiles.TwoLayers));
+			int selectionChanges = 0;
+			renderer.OnSelectionChangeEventArgs += delegate(object source, SelectionChangeEventArgs e) { selectionChanges++; };
+			renderer.ShowSelection(LDocumentRenderer.SelectionType.All);
+			MethodInfo onMouseUp = typeof(Control).GetMethod("OnMouseUp", BindingFlags.Instance | BindingFlags.NonPublic);
+			// Less than a pixel off the first edge of the third stroke
+			MouseEventArgs click = new MouseEventArgs(MouseButtons.Left, 1, 280, 136, 0);
+
+			onMouseUp.Invoke(renderer, new object[] { click });
+			Assert.Equal("1111", PenFiles.Selection(renderer));
+			Assert.Equal(1, selectionChanges);
+
+			// The click clears the strokes away from it. Whether it hits the third stroke rests on
+			// GDI+ widening the stroke's path into a region, which libgdiplus does not do.
+			renderer.EnableLButtonUpMsg = true;
+			onMouseUp.Invoke(renderer, new object[] { click });
+			Assert.Equal(new Point(280, 136), renderer.SelectionPoint);
+			Assert.Equal(2, selectionChanges);
+			Assert.Equal("00_0", PenFiles.Selection(renderer).Remove(2, 1).Insert(2, "_"));
+		}
+
+		[Fact]
+		public void CurveStyleDrawsCurvesThroughThePoints()
+		{
+			string fileName = m_Files.Write("a.pen", "", "", PenFiles.TwoLayers[1], new string[] { "200;100" });
+			LDocumentRenderer lines = PenFiles.Show(fileName);
+			LDocumentRenderer curves = new LDocumentRenderer();
+			curves.StrokeLineStyle = false;
+			curves.Tension = 0.8f;
+			curves.BuildImage(new LDocument(fileName));
+
+			Assert.Equal(5, lines.Layers[0].Strokes[0].GraphicsPath.PointCount);
+			Assert.True(curves.Layers[0].Strokes[0].GraphicsPath.PointCount > 5);
+			// A single dot stays a dot.
+			Assert.Equal(1, curves.Layers[1].Strokes[0].GraphicsPath.PointCount);
 		}
 
 		[Fact]

@@ -1,6 +1,8 @@
 using System;
 using System.Drawing;
 using System.Drawing.Imaging;
+using System.Reflection;
+using System.Windows.Forms;
 using Microsoft.Win32;
 using Xunit;
 
@@ -39,6 +41,33 @@ namespace Calbelia.Pen.DocumentRenderer.Tests
 				{
 					Registry.CurrentUser.OpenSubKey(@"Software\Calbelia\Pen", true).DeleteValue("STROKES_WIDTH");
 				}
+			}
+		}
+
+		[Fact]
+		public void AlwaysUseTheResolutionStoresItForBitmaps()
+		{
+			RegistryKey settings = Registry.CurrentUser.CreateSubKey(@"Software\Calbelia\Pen");
+			settings.DeleteValue("LAST_BITMAP_RESOLUTION", false);
+			ImageResolutionDlg dialog = new ImageResolutionDlg();
+			BindingFlags field = BindingFlags.Instance | BindingFlags.NonPublic;
+			((ComboBox)typeof(ImageResolutionDlg).GetField("m_cbResolution", field).GetValue(dialog)).SelectedIndex = 2;
+			((CheckBox)typeof(ImageResolutionDlg).GetField("m_cbAlways", field).GetValue(dialog)).Checked = true;
+			// Should the resolution dialog open after all, it is closed, and it answers 72.
+			Timer closer = new Timer();
+			closer.Interval = 3000;
+			closer.Tick += delegate { closer.Stop(); Form.ActiveForm.Close(); };
+			try
+			{
+				typeof(ImageResolutionDlg).GetMethod("m_bOk_Click", field).Invoke(dialog, new object[] { null, EventArgs.Empty });
+				closer.Start();
+
+				Assert.Equal(300f, new LDocumentRenderer().BitmapResolution);
+			}
+			finally
+			{
+				closer.Stop();
+				settings.DeleteValue("LAST_BITMAP_RESOLUTION", false);
 			}
 		}
 	}

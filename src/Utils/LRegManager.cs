@@ -25,7 +25,6 @@ namespace Calbelia.Pen.Utils
 		/// </summary>
 		public enum RegEnum
 		{
-			RES_DLG,
 			LAST_BITMAP_RESOLUTION,
 			STROKES_WIDTH
 		}
