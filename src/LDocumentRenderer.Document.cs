@@ -129,20 +129,25 @@ namespace Calbelia.Pen.DocumentRenderer
 			}
 			ShowPage(pageSize);
 
-			LSaveMergedDocDlg saveDlg = new LSaveMergedDocDlg(showPreview ? GetImageAsMetafile(165, 180, SelectionStyle.AllStrokes, ImageBounds.Bounds, RotationAngleEnum.Angle_0) : null);
-			if (showPreview)
+			// Without preview, the document goes to the name that the dialog proposes
+			string fileName;
+			using (LSaveMergedDocDlg saveDlg = new LSaveMergedDocDlg(showPreview ? GetImageAsMetafile(165, 180, SelectionStyle.AllStrokes, ImageBounds.Bounds, RotationAngleEnum.Angle_0) : null))
 			{
-				saveDlg.DeleteOriginal = deleteOriginalDocs;
-				if (saveDlg.ShowDialog(this) != DialogResult.OK)
+				if (showPreview)
 				{
-					return "The merge was cancelled: no document was saved.";
+					saveDlg.DeleteOriginal = deleteOriginalDocs;
+					if (saveDlg.ShowDialog(this) != DialogResult.OK)
+					{
+						return "The merge was cancelled: no document was saved.";
+					}
+					deleteOriginalDocs = saveDlg.DeleteOriginal;
 				}
-				deleteOriginalDocs = saveDlg.DeleteOriginal;
+				fileName = saveDlg.FileName;
 			}
 
 			try
 			{
-				BuildDocument(SelectionStyle.AllStrokes).Save(saveDlg.FileName);
+				BuildDocument(SelectionStyle.AllStrokes).Save(fileName);
 			}
 			catch (Exception ex)
 			{

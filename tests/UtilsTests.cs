@@ -39,7 +39,7 @@ namespace Calbelia.Pen.DocumentRenderer.Tests
 				}
 				finally
 				{
-					Registry.CurrentUser.OpenSubKey(@"Software\Calbelia\Pen", true).DeleteValue("STROKES_WIDTH");
+					DeleteSetting("STROKES_WIDTH");
 				}
 			}
 		}
@@ -47,8 +47,7 @@ namespace Calbelia.Pen.DocumentRenderer.Tests
 		[Fact]
 		public void AlwaysUseTheResolutionStoresItForBitmaps()
 		{
-			RegistryKey settings = Registry.CurrentUser.CreateSubKey(@"Software\Calbelia\Pen");
-			settings.DeleteValue("LAST_BITMAP_RESOLUTION", false);
+			DeleteSetting("LAST_BITMAP_RESOLUTION");
 			ImageResolutionDlg dialog = new ImageResolutionDlg();
 			BindingFlags field = BindingFlags.Instance | BindingFlags.NonPublic;
 			((ComboBox)typeof(ImageResolutionDlg).GetField("m_cbResolution", field).GetValue(dialog)).SelectedIndex = 2;
@@ -67,7 +66,15 @@ namespace Calbelia.Pen.DocumentRenderer.Tests
 			finally
 			{
 				closer.Stop();
-				settings.DeleteValue("LAST_BITMAP_RESOLUTION", false);
+				DeleteSetting("LAST_BITMAP_RESOLUTION");
+			}
+		}
+
+		private static void DeleteSetting(string name)
+		{
+			using (RegistryKey settings = Registry.CurrentUser.CreateSubKey(@"Software\Calbelia\Pen"))
+			{
+				settings.DeleteValue(name, false);
 			}
 		}
 	}
