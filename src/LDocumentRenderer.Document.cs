@@ -88,6 +88,9 @@ namespace Calbelia.Pen.DocumentRenderer
 			RotationAngle = RotationAngleEnum.Angle_0;
 
 			CheckForStrokesOutOfDrawingAreaBounds();
+			// The grown page is the document's size, so that a turn and a clone keep it
+			DocumentWidth = OriginalWidth;
+			DocumentHeight = OriginalHeight;
 			LDocumentRenderer_SizeChanged(this, EventArgs.Empty);
 			Invalidate();
 		}

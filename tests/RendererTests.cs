@@ -46,6 +46,13 @@ namespace Calbelia.Pen.DocumentRenderer.Tests
 			Assert.True(renderer.OriginalWidth >= 450 + 12);
 			Assert.True(renderer.OriginalHeight >= 320);
 			Assert.True(renderer.Layers[0].Strokes[0].GraphicsPath.GetBounds().X >= 0);
+
+			// A clone keeps the grown page, and a quarter turn swaps it
+			LDocumentRenderer clone = renderer.Clone();
+			Assert.Equal(new Size(renderer.OriginalWidth, renderer.OriginalHeight), new Size(clone.OriginalWidth, clone.OriginalHeight));
+			Size grown = new Size(renderer.OriginalWidth, renderer.OriginalHeight);
+			renderer.RotationAngle = LDocumentRenderer.RotationAngleEnum.Angle_90;
+			Assert.Equal(new Size(grown.Height, grown.Width), new Size(renderer.OriginalWidth, renderer.OriginalHeight));
 		}
 
 		[Fact]
