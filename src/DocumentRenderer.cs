@@ -365,9 +365,17 @@ namespace Calbelia.Pen.DocumentRenderer
 
 		internal LLayer AddLayer(string layerName)
 		{
-			// The new layer's ID is the layer count at the time of adding, so IDs match list
-			// positions only until a layer is removed.
-			LLayer retLayer = new LLayer(layerName, Count);
+			// The new layer's ID is one past the highest ID in use, so it stays unique after a
+			// layer is removed; until then IDs match list positions.
+			int layerID = 0;
+			foreach(LLayer layer in m_Layers)
+			{
+				if(layer.LayerID >= layerID)
+				{
+					layerID = layer.LayerID + 1;
+				}
+			}
+			LLayer retLayer = new LLayer(layerName, layerID);
 			this[Count] = retLayer;
 			return retLayer;
 		}

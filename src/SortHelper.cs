@@ -83,7 +83,8 @@ namespace Calbelia.Pen.DocumentRenderer
 
 			catch (Exception)
 			{
-				;
+				// A page that can't be loaded or sorted is the caller's to report
+				throw;
 			}
 
 			return listPageSort;

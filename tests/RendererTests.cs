@@ -275,6 +275,26 @@ namespace Calbelia.Pen.DocumentRenderer.Tests
 			Assert.Equal(first, ((LDocumentRenderer)pages[0]).Document.FileName);
 			Assert.Same(renderer, pages[1]);
 			Assert.Equal(third, ((LDocumentRenderer)pages[2]).Document.FileName);
+
+			// An attached page that can't be loaded is reported, not turned into an empty list.
+			string broken = m_Files.Write("broken.pen", "page=\"1\"", "<Attachment file=\"" + Path.Combine(m_Files.Folder, "missing.pen") + "\" />", PenFiles.TwoLayers);
+			Assert.Throws<FileNotFoundException>(() => SortHelper.SortByPageNumber(PenFiles.Show(broken)));
+		}
+
+		[Fact]
+		public void LayerIdsStayUniqueAfterARemoval()
+		{
+			LDocumentRenderer renderer = new LDocumentRenderer();
+			renderer.AddLayer("first");
+			LLayer second = renderer.AddLayer("second");
+			typeof(LLayers).GetMethod("RemoveLayer", BindingFlags.Instance | BindingFlags.NonPublic, null, new Type[] { typeof(string) }, null)
+				.Invoke(renderer.Layers, new object[] { "first" });
+
+			LLayer third = renderer.AddLayer("third");
+
+			Assert.NotEqual(second.LayerID, third.LayerID);
+			Assert.Same(second, renderer.Layers.GetLayerById(second.LayerID));
+			Assert.Same(third, renderer.Layers.GetLayerById(third.LayerID));
 		}
 
 		[Fact]
