@@ -56,8 +56,9 @@ namespace Calbelia.Pen.DocumentRenderer
 			LRegManager.RegValue regValue;
 			regValue.dw = 72;
 			regValue.sz = "";
-			// Preselects 72 of the three offered resolutions.
-			m_cbhResolution.SetSelectedValue((uint)regValue.dw);
+			// Preselects the stored resolution, or 72 when none is stored.
+			LRegManager.GetValue(LRegManager.RegEnum.LAST_BITMAP_RESOLUTION, ref regValue.dw, true);
+			m_cbhResolution.SetSelectedValue((uint)(regValue.dw == 0 ? 72 : regValue.dw));
 		}
 
 		protected override void Dispose( bool disposing )

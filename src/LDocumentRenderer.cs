@@ -90,7 +90,7 @@ namespace Calbelia.Pen.DocumentRenderer
 
 		// Open the clipboard
 		[DllImport("User32.dll")]
-		public static extern int OpenClipboard();
+		public static extern int OpenClipboard(IntPtr hWndNewOwner);
 
 		[DllImport("User32.dll")]
 		// Close the clipboard
@@ -483,7 +483,7 @@ namespace Calbelia.Pen.DocumentRenderer
 						// The region is saved only on the first rectangle of a new selection
 						// gesture. Later drags of the same gesture leave m_LastSelectedRegion
 						// untouched until ShowSelection sets m_bNewSelection again.
-						m_LastSelectedRegion = m_SelectedRegion;
+						m_LastSelectedRegion = m_SelectedRegion.Clone();
 						m_bNewSelection = false;
 					}
 					
@@ -812,9 +812,15 @@ namespace Calbelia.Pen.DocumentRenderer
 		{
 			get
 			{
-				// This tests the layer count, not the stroke count. A document with empty layers
-				// is not reported as empty.
-				return (m_Layers.Count == 0) ? true : false;
+				// A document whose layers hold no stroke is empty too.
+				for (int l = 0; l < m_Layers.Count; l++)
+				{
+					if (! m_Layers[l].IsEmpty)
+					{
+						return false;
+					}
+				}
+				return true;
 			}
 		}
 
@@ -1762,12 +1768,13 @@ namespace Calbelia.Pen.DocumentRenderer
 
 				Graphics g = this.CreateGraphics();
 				IntPtr hdc = g.GetHdc();
+				FileStream fs = null;
 
 				try
 				{
 					// The output metafile is created against this control's device context, so the
 					// control must have a window handle at this point.
-					FileStream fs = new FileStream(outputFileName, FileMode.OpenOrCreate);
+					fs = new FileStream(outputFileName, FileMode.OpenOrCreate);
 
 					Metafile ResultMetafile = new Metafile(fs,
 						hdc,
@@ -1776,8 +1783,9 @@ namespace Calbelia.Pen.DocumentRenderer
 						EmfType.EmfPlusDual);
 
 					// The HDC must be released before Graphics.FromImage draws into the new
-					// metafile. The same Graphics is released in the catch path.
+					// metafile. The catch path releases it only when this has not run.
 					g.ReleaseHdc(hdc);
+					hdc = IntPtr.Zero;
 					g.Dispose();
 			
 					g = Graphics.FromImage(ResultMetafile);
@@ -1788,8 +1796,15 @@ namespace Calbelia.Pen.DocumentRenderer
 				}
 				catch (Exception ex)
 				{
-					g.ReleaseHdc( hdc );
+					if (hdc != IntPtr.Zero)
+					{
+						g.ReleaseHdc( hdc );
+					}
 					g.Dispose();
+					if (fs != null)
+					{
+						fs.Close();
+					}
 					throw ex;
 				}
 			}
@@ -1822,6 +1837,7 @@ namespace Calbelia.Pen.DocumentRenderer
 				{
 					img.Save(fileName, imageFormat);
 				}
+				img.Dispose();
 			}
 		}
 
@@ -2003,6 +2019,7 @@ namespace Calbelia.Pen.DocumentRenderer
 
 			//Draw image
 			ev.Graphics.DrawImage(printImage, ev.MarginBounds.X, ev.MarginBounds.Y, printImage.Width, printImage.Height);
+			printImage.Dispose();
 		}
 
 		#endregion
@@ -2077,6 +2094,7 @@ namespace Calbelia.Pen.DocumentRenderer
 			g.Dispose();
 
 			binaryContent = ms.ToArray();
+			img.Dispose();
 
 			return DocumentConst.PreviewFormat.ENHANCED_METAFILE;
 		}
@@ -2250,7 +2268,9 @@ namespace Calbelia.Pen.DocumentRenderer
 			}// ignore format errors...
 
 			// The widths in use before the export are kept so they can be restored at the end. The
-			// same width is used for normal and selected strokes during the export.
+			// same width is used for normal and selected strokes during the export. SetStrokesWidth
+			// returns the selected strokes' width, so the normal strokes' one is read here.
+			float fOldNormalStrokesWidth = (Layers.Count > 0 && Layers[0].Strokes.Count > 0) ? Layers[0].Strokes[0].NormalPenWidth : fOldStrokesWidth;
 			fOldStrokesWidth = SetStrokesWidth(fNewStrokesWidth, fNewStrokesWidth);
 
 			//calculate new bitmap size
@@ -2349,10 +2369,12 @@ namespace Calbelia.Pen.DocumentRenderer
 				image = resultImage;
 			
 				gImg.Dispose();
+				imgMetafile.Dispose();
+				ms.Dispose();
 			}
 
 			//Restore previous stroke width
-			SetStrokesWidth(fOldStrokesWidth, fOldStrokesWidth);
+			SetStrokesWidth(fOldNormalStrokesWidth, fOldStrokesWidth);
 
 			return image;
 		}
@@ -2418,7 +2440,7 @@ namespace Calbelia.Pen.DocumentRenderer
 
 			// bug fix : avoid several programs to act on the clipboard toghether by calling
 			// api function OpenClipboard...
-			if (OpenClipboard() != 0)
+			if (OpenClipboard(this.Handle) != 0)
 			{
 				EmptyClipboard();
 				CloseClipboard();
@@ -2436,7 +2458,7 @@ namespace Calbelia.Pen.DocumentRenderer
 			// bug fix 1057 : Emf should be copied after dataobject's one to 
 			// avoid Rich Text Editor ole replace paste the Bitmap instead of the Emf
 
-			if (OpenClipboard() != 0)
+			if (OpenClipboard(this.Handle) != 0)
 			{
 				// The native EMF handle is put on the clipboard directly under the raw format id.
 				// This happens after the managed data object, per the note above.
@@ -2498,14 +2520,15 @@ namespace Calbelia.Pen.DocumentRenderer
 								bool strokeInRect = true;
 
 								// A stroke counts only when every scan rectangle of the selection
-								// region fully contains its transformed bounds. Touching or
-								// crossing the edge is not enough.
+								// region fully contains its transformed bounds, or, in Intersect
+								// mode, meets them.
 								for (int iterator = 0; iterator < rectangleArray.Length; iterator++)
 								{
 									RectangleF currentRectangle = rectangleArray[iterator];
+									RectangleF strokeBounds = currentStroke.GraphicsPath.GetBounds(m_Matrix, currentStroke.SelectionPen);
 
-									//Strokes must be contained to be taken into account when doing a rectangle selection
-									if (! currentRectangle.Contains(currentStroke.GraphicsPath.GetBounds(m_Matrix, currentStroke.SelectionPen)))
+									//Strokes must be contained (or met in Intersect mode) to be taken into account when doing a rectangle selection
+									if (m_RectangleSelectionMode == RectangleSelectionModeEnum.Intersect ? ! currentRectangle.IntersectsWith(strokeBounds) : ! currentRectangle.Contains(strokeBounds))
 									{
 										strokeInRect = false;
 										break;

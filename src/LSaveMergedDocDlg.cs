@@ -411,6 +411,7 @@ namespace Calbelia.Pen.DocumentRenderer
 				{
 				}
 			}
+			fileDlg.Dispose();
 			return szFileName;			
 		}
 

@@ -213,7 +213,9 @@ namespace Calbelia.Pen.DocumentRenderer
 		private void SetRegion()
 		{
 			// The region starts empty, so a stroke with fewer than two distinct points matches no
-			// hit test.
+			// hit test. The region it replaces is released.
+			if(m_Region != null)
+				m_Region.Dispose();
 			m_Region = new Region();
 			m_Region.MakeEmpty();
 
@@ -250,8 +252,11 @@ namespace Calbelia.Pen.DocumentRenderer
 			// A bevel join is used here, while drawing uses round joins.
 			pen.LineJoin = LineJoin.Bevel;
 			gpw.Widen(pen);
+			pen.Dispose();
 
+			m_Region.Dispose();
 			m_Region = new Region(gpw);
+			gpw.Dispose();
 		}
 	}
 }
