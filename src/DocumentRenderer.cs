@@ -294,8 +294,7 @@ namespace Calbelia.Pen.DocumentRenderer
 				}
 				else
 				{
-					ArgumentOutOfRangeException ie = new ArgumentOutOfRangeException("Invalid index");
-					throw ie;
+					throw new ArgumentOutOfRangeException("Invalid index");
 				}
 			}
 			// An index equal to Count appends the layer; any other index outside 0 to Count-1
@@ -312,8 +311,7 @@ namespace Calbelia.Pen.DocumentRenderer
 				}
 				else
 				{
-					ArgumentOutOfRangeException ie = new ArgumentOutOfRangeException("Invalid index");
-					throw ie;
+					throw new ArgumentOutOfRangeException("Invalid index");
 				}
 			}
 		}

@@ -374,7 +374,7 @@ namespace Calbelia.Pen.DocumentRenderer
 
 			set
 			{
-				m_Layers = value.Clone();;
+				m_Layers = value.Clone();
 			}
 		}
 
@@ -487,9 +487,7 @@ namespace Calbelia.Pen.DocumentRenderer
 						m_bNewSelection = false;
 					}
 					
-					Region oldRegion = new Region();
-					
-					oldRegion = m_SelectedRegion;
+					Region oldRegion = m_SelectedRegion;
 					
 					m_SelectedRegion = new Region(value);
 					
@@ -510,7 +508,7 @@ namespace Calbelia.Pen.DocumentRenderer
 		{
 			set
 			{
-				m_SelectedRegion = value.Clone(); ;
+				m_SelectedRegion = value.Clone();
 			}
 
 			get
@@ -526,7 +524,7 @@ namespace Calbelia.Pen.DocumentRenderer
 		{
 			set
 			{
-				m_LastSelectedRegion = value.Clone(); ;
+				m_LastSelectedRegion = value.Clone();
 			}
 
 			get
@@ -1699,8 +1697,6 @@ namespace Calbelia.Pen.DocumentRenderer
 			// To fit, the scale is set by the width first and falls back to the height when the
 			// height would reach the limit. With max 165x180 and a page of 800x600: 165/800 ≈
 			// 0.206, and 0.206 × 600 ≈ 124 < 180, so the width governs.
-			float ratio = (float) maxWidth / (float) maxHeight;
-
 			float scaleFactor = 1;
 
 			scaleFactor = (float) maxWidth / (float) this.OriginalWidth;
@@ -1889,7 +1885,7 @@ namespace Calbelia.Pen.DocumentRenderer
 			myEncoderParameters.Param[2] = myEncoderParameter2;
 
 			EncoderParameter myEncoderParameter3 =
-				new EncoderParameter(myEncoder3, (long)24L);
+				new EncoderParameter(myEncoder3, 24L);
 			myEncoderParameters.Param[1] = myEncoderParameter3;
 
 			return retval;
@@ -1943,10 +1939,8 @@ namespace Calbelia.Pen.DocumentRenderer
 					MessageBox.Show(LResManager.GetString(UIPackage.UI_MESSAGEBOX, "EMPrint"), LResManager.GetString(UIPackage.UI_MESSAGEBOX, "EMPrintCaption"), MessageBoxButtons.OK, MessageBoxIcon.Error);
 				}
 			}
-			catch (Exception ex)
+			catch (Exception)
 			{
-				ex.ToString();
-
 				MessageBox.Show(LResManager.GetString(UIPackage.UI_MESSAGEBOX, "EMPrint"), LResManager.GetString(UIPackage.UI_MESSAGEBOX, "EMPrintCaption"), MessageBoxButtons.OK, MessageBoxIcon.Error);
 			}
 		}
@@ -2090,7 +2084,6 @@ namespace Calbelia.Pen.DocumentRenderer
 				Graphics.FromImage(img);
 			// The preview is always rendered unrotated, whatever the current view angle.
 			PaintPenImage(ref g, scaleFactor, paintSelectionStyle,  RotationAngleEnum.Angle_0, 0, 0);
-			float dpiX = g.DpiX;
 			g.Dispose();
 
 			binaryContent = ms.ToArray();
@@ -2497,7 +2490,6 @@ namespace Calbelia.Pen.DocumentRenderer
 										
 					SelectionChangeEventArgs seArgs = new SelectionChangeEventArgs();
 					LStroke currentStroke;
-					System.Drawing.Pen wan = new System.Drawing.Pen(Color.Transparent, 2.0f);
 					RectangleF[] rectangleArray;
 
 					switch (selectionType)
@@ -2508,7 +2500,6 @@ namespace Calbelia.Pen.DocumentRenderer
 						
 						for (int l = 0; l < m_Layers.Count; l++)
 						{
-							ArrayList s = new ArrayList (50);
 							for (int i = 0; i < m_Layers[l].Strokes.Count; i++)
 							{
 								//To detect strokes selection every time, pen width has to be > 0
@@ -2897,7 +2888,7 @@ namespace Calbelia.Pen.DocumentRenderer
 		    g.ReleaseHdc( hdc );
 			 
 			
-			return Color.FromArgb((int)r, (int)gr, (int)b);
+			return Color.FromArgb(r, gr, b);
 		}
 
 		/// <summary>

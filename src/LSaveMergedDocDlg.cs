@@ -383,7 +383,6 @@ namespace Calbelia.Pen.DocumentRenderer
 			filter += ".pen";
 			fileDlg.Filter = filter;
 			fileDlg.DefaultExt = ".pen";
-			fileDlg.DefaultExt.Remove(0,1);
 			fileDlg.Title = LResManager.GetString(UIPackage.DocumentRenderer,"SaveMergeDocDlgTitle");
 
 			try 

@@ -16,9 +16,7 @@ namespace Calbelia.Pen.DocumentRenderer
 				if(idx > -1 && idx < m_Strokes.Count)
 					return (LStroke)m_Strokes[idx];
 
-				ArgumentOutOfRangeException e;
-				e = new ArgumentOutOfRangeException("Invalid index");
-				throw(e);
+				throw new ArgumentOutOfRangeException("Invalid index");
 			}
 
 			set
@@ -32,9 +30,7 @@ namespace Calbelia.Pen.DocumentRenderer
 					m_Strokes.Add(value);
 				else 
 				{
-					ArgumentOutOfRangeException e;
-					e = new ArgumentOutOfRangeException("Invalid index");
-					throw(e);
+					throw new ArgumentOutOfRangeException("Invalid index");
 				}
 			}
 		}
