@@ -1086,17 +1086,17 @@ namespace Calbelia.Pen.DocumentRenderer
         {
             // Use StrokeBoundsRectangle
             // Check if there is strokes out of drawing area.
-            RectangleF e = GetStrokesBounds(SelectionStyle.AllStrokes, true);
+            RectangleF strokesBounds = GetStrokesBounds(SelectionStyle.AllStrokes, true);
 
             // Strokes that extend left of or above the page give a negative bound. Its magnitude
-            // becomes the offset. For example, e.X = -12 gives an offset of 12.
-            m_overDAOffsetX = (e.X < 0) ? Math.Abs(e.X) : 0;
-            m_overDAOffsetY = (e.Y < 0) ? Math.Abs(e.Y) : 0;
+            // becomes the offset. For example, strokesBounds.X = -12 gives an offset of 12.
+            m_overDAOffsetX = (strokesBounds.X < 0) ? Math.Abs(strokesBounds.X) : 0;
+            m_overDAOffsetY = (strokesBounds.Y < 0) ? Math.Abs(strokesBounds.Y) : 0;
 
             // The page is first grown to reach the furthest stroke edge. Convert.ToInt32 rounds to
             // the nearest integer, so an edge at 820.5 gives 820 (banker's rounding).
-            OriginalWidth = (OriginalWidth < e.X + e.Width) ? Convert.ToInt32(e.X + e.Width) : OriginalWidth;
-            OriginalHeight = (OriginalHeight < e.Y + e.Height) ? Convert.ToInt32(e.Y + e.Height) : OriginalHeight;
+            OriginalWidth = (OriginalWidth < strokesBounds.X + strokesBounds.Width) ? Convert.ToInt32(strokesBounds.X + strokesBounds.Width) : OriginalWidth;
+            OriginalHeight = (OriginalHeight < strokesBounds.Y + strokesBounds.Height) ? Convert.ToInt32(strokesBounds.Y + strokesBounds.Height) : OriginalHeight;
            
             // When an offset exists, the page grows by the offset and every path is translated by
             // it. After this, no stroke sits at a negative coordinate. Each call moves the paths
@@ -1920,9 +1920,9 @@ namespace Calbelia.Pen.DocumentRenderer
 			//Define the printer dialog to use and launch it
 			if (verbose)
 			{
-				PrintDialog m_pDialog = new PrintDialog();
-				m_pDialog.Document = m_PenPrintDoc;
-				if (DialogResult.OK != m_pDialog.ShowDialog(this))
+				PrintDialog printDialog = new PrintDialog();
+				printDialog.Document = m_PenPrintDoc;
+				if (DialogResult.OK != printDialog.ShowDialog(this))
 				{
 					return;
 				}
